@@ -24,7 +24,7 @@ namespace SevenZip
         {
             get
             {
-                return Path.Combine(AssemblyDirectory, "7zip\\7za.exe");
+                return Path.Combine(AssemblyDirectory, "7zip", "7za.exe");
             }
         }
 
