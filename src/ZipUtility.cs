@@ -61,7 +61,7 @@ namespace SevenZip
                 Arguments = arguments
             };
 
-            var process = new Process
+            using var process = new Process
             {
                 StartInfo = startInfo
             };
@@ -73,6 +73,8 @@ namespace SevenZip
 
             if (!process.WaitForExit(TimeOutMilliseconds))
             {
+                process.Kill(true);
+                process.WaitForExit();
                 throw new SevenZipException("The unzip took too long for " + zipFilePath);
             }
             if (process.ExitCode != 0)

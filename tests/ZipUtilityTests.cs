@@ -1,6 +1,7 @@
 namespace SevenZip
 {
     using System;
+    using System.Diagnostics;
     using System.IO;
     using System.IO.Compression;
     using Xunit;
@@ -72,6 +73,17 @@ namespace SevenZip
             File.WriteAllText(zipFilePath, "no archive");
             var e = Assert.Throws<SevenZipException>(() => ZipUtility.Unzip(zipFilePath, NewDirectory()));
             Assert.Contains("Error code: 2", e.Message);
+        }
+
+        [Fact]
+        public void StopsExtractorOnTimeOut()
+        {
+            // Nothing writes to this pipe, so the extractor waits on it past the time-out.
+            string zipFilePath = Path.Combine(NewDirectory(), "slow.zip");
+            Process.Start("mkfifo", new[] { zipFilePath }).WaitForExit();
+            var e = Assert.Throws<SevenZipException>(() => ZipUtility.Unzip(zipFilePath, NewDirectory()));
+            Assert.Contains("took too long", e.Message);
+            Assert.Empty(Process.GetProcessesByName("7za"));
         }
 
         [Fact]
