@@ -7,7 +7,7 @@ namespace SevenZip
     /// </summary>
     public class SevenZipException : Exception
     {
-        public SevenZipException(string s) : base(s)
+        public SevenZipException(string message) : base(message)
         {
         }
     }
